@@ -9,8 +9,8 @@ using Microsoft.Phone.InteropServices;
 using BRARIBEX.Debug.Log;
 using System.Runtime.InteropServices;
 using BRARIBEX.Shell;
-using BRARIBEX.Device;
 using BRARIBEX.Shell.FileAccess;
+using NordeRix;
 
 public class CCountryItemCollection : List<CCountryItem>
 {

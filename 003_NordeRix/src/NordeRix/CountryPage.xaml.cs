@@ -3,7 +3,6 @@ using System.IO.IsolatedStorage;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
-using Microsoft.Phone.Net.NetworkInformation;
 using BRARIBEX.Common.Controls;
 
 using BRARIBEX.DeviceInfo;

@@ -1,7 +1,6 @@
 #define HTCDEBUG
 using System;
 using System.Windows;
-using Microsoft.Phone.Tasks;
 using Microsoft.Phone.Controls;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;

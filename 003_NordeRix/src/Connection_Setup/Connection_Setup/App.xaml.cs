@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
-using System.Windows.Markup;
 using System.IO.IsolatedStorage;
 using System.Xml.Serialization;
 using System.Collections.Generic;
@@ -26,8 +25,11 @@ namespace NordeRix
     public enum eAPPLYAPNSETTING
     {
         NONE = 0,
+        NONE_APNSETTING = NONE,
         SETUPNOW,
-        APPLYLATER
+        APPLYLATER,
+        ORIGINIAL_APNSETTING,
+        NEW_APNSETTING
     };
     
 
@@ -274,7 +276,7 @@ namespace NordeRix
             {
                 // Create the frame but don't set it as RootVisual yet; this allows the splash
                 // screen to remain active until the application is ready to render.
-                RootFrame = new PhoneApplicationFrame();
+                RootFrame = new OrientationFrame();
                 RootFrame.Navigated += CompleteInitializePhoneApplication;
 
                 // Handle navigation failures

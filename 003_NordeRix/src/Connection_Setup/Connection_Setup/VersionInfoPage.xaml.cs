@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using System.Windows.Input;
-using System.Windows.Resources;
 using BRARIBEX.VersionInfo;
 
 

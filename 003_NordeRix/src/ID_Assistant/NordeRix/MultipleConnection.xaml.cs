@@ -13,7 +13,6 @@ using System.Resources;
 using System.Windows.Media;
 using Microsoft.Phone;
 using System.ComponentModel;
-using ProvisioningAPI;
 
 namespace NordeRix
 {

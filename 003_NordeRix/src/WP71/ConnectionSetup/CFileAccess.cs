@@ -6,7 +6,6 @@ using Microsoft.Phone.Shell;
 using System.Windows;
 using System.Net.NetworkInformation;
 using System.Windows.Controls;
-using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using Microsoft.Phone.Controls;
 using BRARIBEX.Shell.FileAccess;

@@ -9,7 +9,6 @@ using System.Windows.Navigation;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
 using System.IO.IsolatedStorage;
-using System.Windows.Resources;
 
 using BRARIBEX.Common.Controls;
 using BRARIBEX.VersionInfo;
