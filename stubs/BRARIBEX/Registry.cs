@@ -1,5 +1,4 @@
 // Stand-in for the maker's registry library (BRARIBEX.Shell.Registry): the BRARIBEX device flag, read from Device.ini.
-using System;
 using Microsoft.Phone;
 
 namespace BRARIBEX.Shell.Registry

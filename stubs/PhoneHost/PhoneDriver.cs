@@ -32,7 +32,12 @@ namespace PhoneHost
 
         // Installs the app into the device root (null: DeviceRoot's default) and starts it at the address
         // (null: the manifest's start page).
-        public PhoneDriver(string strRoot, string strAddress)
+        public PhoneDriver(string strRoot, string strAddress) : this(strRoot, strAddress, true)
+        {
+        }
+
+        // bInstall false: the app stays as an earlier start installed it.
+        public PhoneDriver(string strRoot, string strAddress, bool bInstall)
         {
             if (strRoot != null)
             {
@@ -45,7 +50,7 @@ namespace PhoneHost
             StartPage = "/" + (string)task.Attribute("NavigationPage");
             InstallFolder = DeviceRoot.Map(@"\Applications\Install\" + ProductId + @"\Install");
             Directory.CreateDirectory(InstallFolder);
-            foreach (string strFile in Directory.GetFiles(strContent))
+            foreach (string strFile in bInstall ? Directory.GetFiles(strContent) : new string[0])
             {
                 File.Copy(strFile, Path.Combine(InstallFolder, Path.GetFileName(strFile)), true);
             }

@@ -17,7 +17,7 @@ public class DeviceInfoTests : IDisposable
     private dynamic fnStartDeviceInfo(string strIMSI, string strRomVersion, string strShipBuild)
     {
         Directory.CreateDirectory(m_strRoot);
-        File.WriteAllText(Path.Combine(m_strRoot, "Device.ini"), "IMSI=" + strIMSI + "\nCID=BRARI001\n");
+        File.WriteAllText(Path.Combine(m_strRoot, "Device.ini"), "IMSI=" + strIMSI + "\n");
         File.WriteAllText(Path.Combine(m_strRoot, "DeviceTargetingInfo.dat"), "ROMVersion=" + strRomVersion + "\r\n");
         File.WriteAllText(Path.Combine(m_strRoot, "Software_BRARIBEX.dat"), "Ship Build=" + strShipBuild + "\r\n");
         Microsoft.Phone.DeviceRoot.Path = m_strRoot;

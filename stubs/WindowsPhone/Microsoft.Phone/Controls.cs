@@ -116,11 +116,16 @@ namespace Microsoft.Phone.Controls
             return ((int)orientation & (int)SupportedOrientations & 3) != 0;
         }
 
+        // A page that does not support the orientation keeps its own and is only told of the turn.
         internal void Rotate(PageOrientation orientation)
         {
-            Orientation = orientation;
             OrientationChangedEventArgs e = new OrientationChangedEventArgs(orientation);
             OnOrientationChanged(e);
+            if (!Supports(orientation))
+            {
+                return;
+            }
+            Orientation = orientation;
             if (OrientationChanged != null)
             {
                 OrientationChanged(this, e);
@@ -232,9 +237,13 @@ namespace Microsoft.Phone.Controls
         {
             PhoneRuntime.Current.DeviceOrientation = orientation;
             PhoneApplicationPage page = Content as PhoneApplicationPage;
-            if (page != null && page.Supports(orientation))
+            if (page == null)
             {
-                page.Rotate(orientation);
+                return;
+            }
+            page.Rotate(orientation);
+            if (page.Supports(orientation))
+            {
                 Orientation = orientation;
                 if (OrientationChanged != null)
                 {

@@ -107,9 +107,10 @@ namespace Microsoft.Phone
                     if (!m_bDirty)
                     {
                         DateTime deadline = DateTime.UtcNow.AddMilliseconds(QuietMilliseconds);
-                        while (m_Queue.Count == 0 && OpenMessageBox == null && !IsClosed && DateTime.UtcNow < deadline)
+                        TimeSpan left;
+                        while (m_Queue.Count == 0 && OpenMessageBox == null && !IsClosed && (left = deadline - DateTime.UtcNow) > TimeSpan.Zero)
                         {
-                            Monitor.Wait(m_Sync, deadline - DateTime.UtcNow);
+                            Monitor.Wait(m_Sync, left);
                         }
                         if (m_Queue.Count == 0)
                         {
