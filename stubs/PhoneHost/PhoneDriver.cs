@@ -53,6 +53,7 @@ namespace PhoneHost
             foreach (string strFile in bInstall ? Directory.GetFiles(strContent) : new string[0])
             {
                 File.Copy(strFile, Path.Combine(InstallFolder, Path.GetFileName(strFile)), true);
+                File.Delete(Path.Combine(InstallFolder, Path.GetFileName(strFile) + ".Back"));
             }
             Directory.SetCurrentDirectory(InstallFolder);
             Start(new Uri(strAddress ?? StartPage, UriKind.Relative), false, null);
