@@ -148,12 +148,12 @@ namespace PhoneHost
                     Runtime.Invoke(() => Runtime.Frame.Rotate(orientation));
                     break;
                 case "wait":
-                    double dSeconds;
+                    double dSeconds = 0;
                     if (strArgument != "" && !double.TryParse(strArgument, NumberStyles.Float, CultureInfo.InvariantCulture, out dSeconds))
                     {
                         return "wait takes a number of seconds";
                     }
-                    Runtime.Wait(strArgument == "" ? (double?)null : double.Parse(strArgument, CultureInfo.InvariantCulture));
+                    Runtime.Wait(strArgument == "" ? (double?)null : dSeconds);
                     break;
                 case "ok":
                 case "cancel":

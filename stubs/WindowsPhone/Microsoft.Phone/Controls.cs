@@ -95,7 +95,6 @@ namespace Microsoft.Phone.Controls
         public SupportedPageOrientation SupportedOrientations { get; set; } = SupportedPageOrientation.Portrait;
         public event EventHandler<OrientationChangedEventArgs> OrientationChanged;
         internal bool m_bShown;
-        internal Uri m_Address;
 
         // Does not raise OrientationChanged: the phone raises it on a rotation.
         protected virtual void OnOrientationChanged(OrientationChangedEventArgs e)
@@ -277,6 +276,7 @@ namespace Microsoft.Phone.Controls
             }
             PhoneApplicationPage old = Content as PhoneApplicationPage;
             NavigationEventArgs args = new NavigationEventArgs(source, page, mode);
+            Uri oldSource = CurrentSource;
             CurrentSource = source;
             Source = source;
             if (old != null)
@@ -285,7 +285,7 @@ namespace Microsoft.Phone.Controls
                 old.m_bShown = false;
                 if (mode == NavigationMode.New)
                 {
-                    m_BackStack.Add(new KeyValuePair<Uri, PhoneApplicationPage>(CurrentSourceOf(old), old));
+                    m_BackStack.Add(new KeyValuePair<Uri, PhoneApplicationPage>(oldSource, old));
                 }
             }
             page.NavigationService = m_NavigationService;
@@ -296,7 +296,6 @@ namespace Microsoft.Phone.Controls
                 string[] parts = strPair.Split(new char[] { '=' }, 2);
                 page.NavigationContext.QueryString[Uri.UnescapeDataString(parts[0])] = parts.Length > 1 ? Uri.UnescapeDataString(parts[1]) : "";
             }
-            page.m_Address = source;
             Content = page;
             if (Navigated != null)
             {
@@ -308,11 +307,6 @@ namespace Microsoft.Phone.Controls
             {
                 page.Rotate(device);
             }
-        }
-
-        private static Uri CurrentSourceOf(PhoneApplicationPage page)
-        {
-            return page.m_Address;
         }
 
         // Loaded when a page is shown, then LayoutUpdated: one layout pass.
