@@ -140,9 +140,12 @@ public class CarrierDatabaseRulesTests : IDisposable
     #region Provisioning documents
 
     // 405750_00 has no MNS_Cust_ package: [Cust_Mapping] 405_40420_00=405750 gives it that of 40420_00, clear document too.
+    // The same for a 5-digit network: this copy drops O2 UK's package and maps 23411 to 23415_00.
     [Fact]
     public void CustMappingGivesTheCustomizationOfAnotherFolder()
     {
+        File.Delete(Path.Combine(m_strInstall, "MNS_Cust_23411_00.dbz"));
+        File.AppendAllText(Path.Combine(m_strInstall, "Cust_Mapping.db"), "234_23415_00=23411\n");
         CCountryItemCollection countries = new CCountryItemCollection("0409");
         COperatorItemCollection operators = countries.GetOperatorList("405750123456789", eLaunchModeType.LAUNCHMODE_MANUAL);
 
@@ -150,6 +153,9 @@ public class CarrierDatabaseRulesTests : IDisposable
 
         Assert.Equal("Vodafone IN", Parm(strCust, "Operator"));
         Assert.Equal("", Parm(File.ReadAllText(Path.Combine(m_strInstall, "CustClear.provxml")), "Operator"));
+
+        operators = countries.GetOperatorList("234110123456789", eLaunchModeType.LAUNCHMODE_MANUAL);
+        Assert.Equal("Vodafone UK", Parm(countries.GetCustProvXML(operators, "O2 UK"), "Operator"));
     }
 
     // The CID customization is handed out once per phone (AlreadyDoCIDProv.txt), and only when the CID has a package.

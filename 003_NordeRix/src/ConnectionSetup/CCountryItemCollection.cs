@@ -583,7 +583,7 @@ public class CCountryItemCollection : List<CCountryItem>
         if (strIMSI.Length >= 5)
         {
             szMCCMNC = strIMSI.Substring(0, 5);
-            szMCCMNC2 = strIMSI.Substring(0, 6);
+            szMCCMNC2 = strIMSI.Length >= 6 ? strIMSI.Substring(0, 6) : "";
         } 
         else 
         {

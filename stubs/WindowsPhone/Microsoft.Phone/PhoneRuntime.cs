@@ -54,8 +54,11 @@ namespace Microsoft.Phone
             Dispatcher = new Dispatcher(this);
             Current = this;
             m_UiThread = new Thread(RunUiThread) { IsBackground = true, Name = "UI" };
-            m_UiThread.CurrentUICulture = new CultureInfo("en-US");
-            m_UiThread.CurrentCulture = new CultureInfo("en-US");
+            // The phone's language: Device.ini's Language, en-US where the key is missing.
+            string strLanguage = DeviceRoot.Get("Language");
+            CultureInfo culture = new CultureInfo(strLanguage == "" ? "en-US" : strLanguage);
+            m_UiThread.CurrentUICulture = culture;
+            m_UiThread.CurrentCulture = culture;
             m_UiThread.Start();
         }
 
