@@ -1,4 +1,5 @@
-// CFileAccess.ReadZipFileAsXMLString: a provisioning document read out of a .dbz carrier package (a zip archive).
+// CFileAccess.ReadZipFileAsXMLString: a provisioning document read out of a .dbz carrier package (a zip archive);
+// SaveFile: what it writes is what the next read gives, and a write that fails is reported.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -47,5 +48,18 @@ public class CFileAccessTests : IDisposable
         string szXML = new CFileAccess().ReadZipFileAsXMLString(@"\Packages\MNS_Conn_23415_01.dbz", "Conn_UserData.provxml");
 
         Assert.Equal("", szXML);
+    }
+
+    [Fact]
+    public void SavedFileIsReadAnewAndAFailedWriteIsReported()
+    {
+        CFileAccess cFileAccess = new CFileAccess();
+        cFileAccess.SaveFile(@"\Packages\Saved.txt", "first");
+        Assert.Equal("first", cFileAccess.GetFileString(@"\Packages\Saved.txt"));
+
+        Assert.True(cFileAccess.SaveFile(@"\Packages\Saved.txt", "second"));
+        Assert.Equal("second", cFileAccess.GetFileString(@"\Packages\Saved.txt"));
+
+        Assert.False(cFileAccess.SaveFile(@"\Packages\Saved.txt\Inner.txt", "third"));
     }
 }

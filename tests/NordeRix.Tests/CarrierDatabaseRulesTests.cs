@@ -158,6 +158,17 @@ public class CarrierDatabaseRulesTests : IDisposable
         Assert.Equal("Vodafone UK", Parm(countries.GetCustProvXML(operators, "O2 UK"), "Operator"));
     }
 
+    // DoProvision hands the documents to DMXMLCOM and reports that it did.
+    [Fact]
+    public void DoProvisionReportsTheHandOver()
+    {
+        CCountryItemCollection countries = new CCountryItemCollection("0409");
+        COperatorItemCollection operators = countries.GetOperatorList(SAMPLE_IMSI, eLaunchModeType.LAUNCHMODE_MANUAL);
+
+        Assert.True(countries.DoProvision("BRARI001", operators, "Vodafone UK", NordeRix.eAPPLYAPNSETTING.NONE_APNSETTING));
+        Assert.Contains("NAP23415_00", File.ReadAllText(Path.Combine(m_strRoot, "Provisioning", "provisioned.xml")));
+    }
+
     // The CID customization is handed out once per phone (AlreadyDoCIDProv.txt), and only when the CID has a package.
     [Fact]
     public void CidCustomizationIsAppliedOnce()

@@ -41,8 +41,10 @@ public class DeviceInfoTests : IDisposable
     public void ShipBuildComesFromSoftwareBRARIBEX(string strShipBuild, bool bExpected)
     {
         dynamic info = fnStartDeviceInfo("234150123456789", "2.5.401.1", strShipBuild);
+        dynamic second = Activator.CreateInstance(((object)info).GetType(), "ConnectionSetup");
 
         Assert.Equal(bExpected, (bool)info.GetIsShipBuild());
+        Assert.Equal(bExpected, (bool)second.GetIsShipBuild());
     }
 
     [Fact]

@@ -111,7 +111,7 @@ namespace BRARIBEX.DeviceInfo
         static private UInt64 s_u64SystemStorageSize = 0;
         static private string s_strRomVer = null;
 
-        private IGetInfoInterface m_GetInfoInterface = null;
+        static private IGetInfoInterface m_GetInfoInterface = null;
 
         public BRARIBEXDeviceInfo(string strAppName)
         {

@@ -814,11 +814,11 @@ public class CCountryItemCollection : List<CCountryItem>
             CProvisonXML cDM = new CProvisonXML();
             IProvisonXML IdmSet = (IProvisonXML)cDM;
 
-            IdmSet.MultipleDMProvisionXML(m_szXML1.Length, m_szXML1,
+            bRet = (0 == IdmSet.MultipleDMProvisionXML(m_szXML1.Length, m_szXML1,
                                           m_szXML2.Length, m_szXML2,
                                           m_szXML3.Length, m_szXML3,
                                           m_szXML4.Length, m_szXML4,
-                                          m_szXML5.Length, m_szXML5);
+                                          m_szXML5.Length, m_szXML5));
         }
         catch (Exception exc)
         {

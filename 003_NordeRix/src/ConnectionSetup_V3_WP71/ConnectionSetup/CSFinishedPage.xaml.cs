@@ -66,7 +66,6 @@ namespace NordeRix
 
         public void CSFinishedPageOrientedChanged(object sender, OrientationChangedEventArgs e)
         {                     
-            base.OnOrientationChanged(e);                                                                                         
 
             if (App.prePageOriented != e.Orientation)
             {

@@ -85,7 +85,6 @@ namespace NordeRix
 
         public void VersionInfoPageOrientedChanged(object sender, OrientationChangedEventArgs e)
         {
-            base.OnOrientationChanged(e);
             if (App.prePageOriented != e.Orientation)
             {
                 App.prePageOriented = e.Orientation;

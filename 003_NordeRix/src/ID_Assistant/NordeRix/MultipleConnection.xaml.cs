@@ -519,7 +519,6 @@ namespace NordeRix
         /// </summary>
         public void MultipleConnectionPageOrientedChanged(object sender, OrientationChangedEventArgs e)
         {
-            base.OnOrientationChanged(e);
             if (App.prePageOriented != e.Orientation)
             {
                 App.prePageOriented = e.Orientation;
@@ -925,11 +924,11 @@ namespace NordeRix
             {
                 if ((m_FirstLaunch == true) || (m_IsRunInitialShowedData == true))
                 {
+                    m_IsRunInitialShowedData = false;
+                    m_FirstLaunch = false;
                     new Thread(() =>
                     {
                         BRARIBEXDebug.LogReg("[PhoneApplicationPage_LayoutUpdated]FirstLaunch");
-                        m_IsRunInitialShowedData = false;
-                        m_FirstLaunch = false;
                         InitialShowedData();
                     }).Start();
                 }

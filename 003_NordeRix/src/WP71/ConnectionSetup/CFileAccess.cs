@@ -86,12 +86,13 @@ public partial class CFileAccess
         if (bFilExist)
         {
              this.DeleteFile(szFileName);     
+             this.DeleteFile(szFileName + ".Back");
         }
 
         if("" != szFile)
         {
             BRARIBEXDebug.LogReg("[SaveFile]WriteFile");
-            WriteFile(szFileName, szFile);
+            bResult = WriteFile(szFileName, szFile);
         }
         else
         {
@@ -434,8 +435,9 @@ public partial class CFileAccess
         return szAllFile;
     }
 
-    private void WriteFile(String strPath, String szFile)
+    private Boolean WriteFile(String strPath, String szFile)
     {
+        Boolean bOK = false;
 
         if (0 != m_uFileInit)
         {
@@ -447,11 +449,15 @@ public partial class CFileAccess
            dwInit = this.m_braribexFileAccess.WriteFile(strPath, bFileCont, 1, (UInt32)bFileCont.Length);
 
             BRARIBEXDebug.LogReg("[WriteFile]Error code: " + dwInit);
+
+            bOK = (0 == dwInit);
         }
         else
         {
             BRARIBEXDebug.LogReg("[WriteFile]No Init");
         }
+
+        return bOK;
     }
 
     public byte[] ReadCompressData(String szProvZipPath, String szProvFile)
