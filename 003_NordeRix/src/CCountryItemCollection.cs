@@ -942,7 +942,7 @@ public class CCountryItemCollection : List<CCountryItem>
 			NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
 		}else{
 			Dictionary<string, object> odicbShowRebootMsgFlag = NordeRix.App.GetPopRestartWarningMsgFlag();
-			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag["PopRestartWarningMsg"];
+			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag[NordeRix.App.POPRESTARTWARNINGMEG];
 			if(!bShowRebootUIasPopRestartWarningMsgFlag)
 			{
 				NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
@@ -970,7 +970,7 @@ public class CCountryItemCollection : List<CCountryItem>
 			NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
 		}else{
 			Dictionary<string, object> odicbShowRebootMsgFlag = NordeRix.App.GetPopRestartWarningMsgFlag();
-			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag["PopRestartWarningMsg"];
+			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag[NordeRix.App.POPRESTARTWARNINGMEG];
 			if(!bShowRebootUIasPopRestartWarningMsgFlag)
 			{
 				NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
@@ -1384,38 +1384,38 @@ public class CCountryItemCollection : List<CCountryItem>
             {
                 odicUserInput = NordeRix.App.GetUserInputAPNSetting();
 
-                strUserAPN = odicUserInput["APN"] as string;
-                strUserUsername  = odicUserInput["Username"] as string;
-                strUserPassword = odicUserInput["Password"] as string;
-                strUserProxy  = odicUserInput["Proxyaddress"] as string;
-                strUserPort  = odicUserInput["Proxyport"] as string;
+                strUserAPN = odicUserInput[NordeRix.App.APN] as string;
+                strUserUsername  = odicUserInput[NordeRix.App.USERNAME] as string;
+                strUserPassword = odicUserInput[NordeRix.App.PASSWORD] as string;
+                strUserProxy  = odicUserInput[NordeRix.App.PROXYADDRESS] as string;
+                strUserPort  = odicUserInput[NordeRix.App.PROXYPORT] as string;
             
                 //Replace APN value
                 if(!String.IsNullOrEmpty(strUserAPN))
                 {
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%apn%%", strUserAPN);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.APN_REPLACE, strUserAPN);
                 }
                 else
                 {
-                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, @"parm", @"value", @"%%apn%%");
+                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.APN_REPLACE);
                 }
 
                 if(!String.IsNullOrEmpty(strUserProxy))
                 {
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%proxy%%", strUserProxy);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PROXYADDRESS_REPLACE, strUserProxy);
                 }
                 else
                 {
-                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, @"parm", @"value", @"%%proxy%%");
+                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PROXYADDRESS_REPLACE);
                 }
             
                 if(!String.IsNullOrEmpty(strUserPort))
                 {
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%port%%", strUserPort);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PROXYPORT_REPLACE, strUserPort);
                 }
                 else
                 {
-                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, @"parm", @"value", @"%%port%%");
+                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PROXYPORT_REPLACE);
                 }
             
                 //Parse XML String to XDocument structure
@@ -1423,28 +1423,28 @@ public class CCountryItemCollection : List<CCountryItem>
                 odicbFinalInput = NordeRix.App.GetAPNSettingPageInputOKFlag();
 
                 //Replace Username & Passwrod value
-                if((true == (bool)odicbFinalInput["%%user%%"]) && String.Empty == strUserUsername &&
-                    (true == (bool)odicbFinalInput["%%password%%"]) && String.Empty == strUserPassword)
+                if((true == (bool)odicbFinalInput[NordeRix.App.USERNAME_REPLACE]) && String.Empty == strUserUsername &&
+                    (true == (bool)odicbFinalInput[NordeRix.App.PASSWORD_REPLACE]) && String.Empty == strUserPassword)
                 {
-                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, @"characteristic", @"type", @"NAPAUTHINFO");
+                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, NordeRix.App.ELEMENT_NAME_CHARACTERISTIC, NordeRix.App.ELEMENT_ATTRNAME_TYPE, NordeRix.App.ELEMENT_ATTR_NAPAUTHINFO);
                 }
-                else if((true == (bool)odicbFinalInput["%%user%%"]) && String.Empty != strUserUsername && 
-                        (true == (bool)odicbFinalInput["%%password%%"]) && String.Empty == strUserPassword)
+                else if((true == (bool)odicbFinalInput[NordeRix.App.USERNAME_REPLACE]) && String.Empty != strUserUsername && 
+                        (true == (bool)odicbFinalInput[NordeRix.App.PASSWORD_REPLACE]) && String.Empty == strUserPassword)
                 {
-                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, @"parm", @"value", @"%%password%%");
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%user%%", strUserUsername);
+                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PASSWORD_REPLACE);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.USERNAME_REPLACE, strUserUsername);
                 }
-                else if((true == (bool)odicbFinalInput["%%user%%"]) && String.Empty == strUserUsername && 
-                        (true == (bool)odicbFinalInput["%%password%%"]) && String.Empty != strUserPassword)
+                else if((true == (bool)odicbFinalInput[NordeRix.App.USERNAME_REPLACE]) && String.Empty == strUserUsername && 
+                        (true == (bool)odicbFinalInput[NordeRix.App.PASSWORD_REPLACE]) && String.Empty != strUserPassword)
                 {
-                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, @"parm", @"value", @"%%user%%");
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%password%%", strUserPassword);
+                    strXmlIn = fnRemoveOneXmlElement(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.USERNAME_REPLACE);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PASSWORD_REPLACE, strUserPassword);
                 }
-                else if((true == (bool)odicbFinalInput["%%user%%"]) && String.Empty != strUserUsername && 
-                        (true == (bool)odicbFinalInput["%%password%%"]) && String.Empty != strUserPassword)
+                else if((true == (bool)odicbFinalInput[NordeRix.App.USERNAME_REPLACE]) && String.Empty != strUserUsername && 
+                        (true == (bool)odicbFinalInput[NordeRix.App.PASSWORD_REPLACE]) && String.Empty != strUserPassword)
                 {
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%user%%", strUserUsername);
-                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, @"parm", @"value", @"%%password%%", strUserPassword);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.USERNAME_REPLACE, strUserUsername);
+                    strXmlIn = fnReplaceXmlNodeAttr(strXmlIn, NordeRix.App.ELEMENT_NAME_PARM, NordeRix.App.ELEMENT_ATTRNAME_VALUE, NordeRix.App.PASSWORD_REPLACE, strUserPassword);
                 }
             }
             else

@@ -467,7 +467,7 @@ public partial class CFileAccess
 
         UInt32 uBufferSize = 0;
 
-        if(RegisterCOM("2F714B2C-4EA5-4eea-A854-454FCBDE95A2","CSDecoder.dll") == false)
+        if(RegisterCOM(Constants.CCSDecoderGUID, Constants.CCSDecoderModuleName) == false)
         {
            BRARIBEXDebug.LogReg("[ReadCompressData]RegisterCOM CSDrcoder fail");
            return pBuf;

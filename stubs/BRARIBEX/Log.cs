@@ -25,11 +25,6 @@ namespace BRARIBEX.Debug.Log
         {
         }
 
-        public BRARIBEXLog(string strName, int nLevel)
-            : this(strName, (emLogLevel)nLevel)
-        {
-        }
-
         public BRARIBEXLog(string strName, emLogLevel emLevel)
         {
             m_strName = strName;

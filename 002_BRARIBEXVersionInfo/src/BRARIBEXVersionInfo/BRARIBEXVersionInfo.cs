@@ -32,7 +32,7 @@ namespace BRARIBEX.VersionInfo
             All_Rights_Reserved_.Text = LocalizedStrings.GetResourceString("AutoTranslated_IDS_ALL_RIGHTS_RESERVED");
             TechnicalSupport.Content = LocalizedStrings.GetResourceString("AutoTranslated_IDS_TECHNICALSUPPORT");
 
-            m_log = new BRARIBEXLog("BRARIBEXVersionInfo", 1);
+            m_log = new BRARIBEXLog("BRARIBEXVersionInfo", BRARIBEXLog.emLogLevel.lWARNING);
 
             Loaded += new RoutedEventHandler(BRARIBEXVersionInfo_Loaded);
 

@@ -349,7 +349,7 @@ namespace NordeRix
                     Dictionary<string, object> Flag_List = App.GetAPNSettingPageInputOKFlag();
 
                     #region Check the flag is true or not.
-                    if ((bool)Flag_List["%%apn%%"])
+                    if ((bool)Flag_List[App.APN_REPLACE])
                     {
                         #region APN
                         if (!string.IsNullOrEmpty(_ctrlEditBoxAPN.GetText()))
@@ -364,7 +364,7 @@ namespace NordeRix
                     }
 
 
-                    if ((bool)Flag_List["%%user%%"])
+                    if ((bool)Flag_List[App.USERNAME_REPLACE])
                     {
                         #region UserName
                         if (!string.IsNullOrEmpty(_ctrlEditBoxUsername.GetText()))
@@ -378,7 +378,7 @@ namespace NordeRix
                         flag_userName = true;
                     }
 
-                    if ((bool)Flag_List["%%password%%"])
+                    if ((bool)Flag_List[App.PASSWORD_REPLACE])
                     {
                         #region Password
 
@@ -394,14 +394,14 @@ namespace NordeRix
                     }
 
                     // Proxy address and proxy port are not necessary.
-                    if ((bool)Flag_List["%%proxy%%"])
+                    if ((bool)Flag_List[App.PROXYADDRESS_REPLACE])
                     {
                         #region Proxy address
                         string.IsNullOrEmpty(_ctrlEditBoxProxyAddress.GetText());
                         #endregion
                     }
 
-                    if ((bool)Flag_List["%%port%%"])
+                    if ((bool)Flag_List[App.PROXYPORT_REPLACE])
                     {
                         #region Proxy port
                         string.IsNullOrEmpty(_ctrlEditBoxProxyPort.GetText());
@@ -498,14 +498,14 @@ namespace NordeRix
             {
                 Dictionary<string, object> UserInputData = new Dictionary<string, object>();
 
-                UserInputData.Add("APN", _ctrlEditBoxAPN.GetText());
-                UserInputData.Add("Username", _ctrlEditBoxUsername.GetText());
-                UserInputData.Add("Password", _ctrlPasswordBoxPassword.GetPassword());
-                UserInputData.Add("Proxyaddress", _ctrlEditBoxProxyAddress.GetText());
-                UserInputData.Add("Proxyport", _ctrlEditBoxProxyPort.GetText());
+                UserInputData.Add(App.APN, _ctrlEditBoxAPN.GetText());
+                UserInputData.Add(App.USERNAME, _ctrlEditBoxUsername.GetText());
+                UserInputData.Add(App.PASSWORD, _ctrlPasswordBoxPassword.GetPassword());
+                UserInputData.Add(App.PROXYADDRESS, _ctrlEditBoxProxyAddress.GetText());
+                UserInputData.Add(App.PROXYPORT, _ctrlEditBoxProxyPort.GetText());
 
                 Dictionary<string, object> State = PhoneApplicationService.Current.State as Dictionary<string, object>;
-                State["UserInputData"] = UserInputData;
+                State[App.USER_INPUT_DATA] = UserInputData;
             }
             catch (System.Exception exp)
             {
@@ -522,15 +522,15 @@ namespace NordeRix
 
             try
             {
-                if (PhoneApplicationService.Current.State.ContainsKey("UserInputData"))
+                if (PhoneApplicationService.Current.State.ContainsKey(App.USER_INPUT_DATA))
                 {
-                    Dictionary<string, object> UserInputData = PhoneApplicationService.Current.State["UserInputData"] as Dictionary<string, object>;
+                    Dictionary<string, object> UserInputData = PhoneApplicationService.Current.State[App.USER_INPUT_DATA] as Dictionary<string, object>;
 
-                    _ctrlEditBoxAPN.SetText(UserInputData["APN"] as string);
-                    _ctrlEditBoxUsername.SetText(UserInputData["Username"] as string);
-                    _ctrlPasswordBoxPassword.SetPassword(UserInputData["Password"] as string);
-                    _ctrlEditBoxProxyAddress.SetText(UserInputData["Proxyaddress"] as string);
-                    _ctrlEditBoxProxyPort.SetText(UserInputData["Proxyport"] as string);
+                    _ctrlEditBoxAPN.SetText(UserInputData[App.APN] as string);
+                    _ctrlEditBoxUsername.SetText(UserInputData[App.USERNAME] as string);
+                    _ctrlPasswordBoxPassword.SetPassword(UserInputData[App.PASSWORD] as string);
+                    _ctrlEditBoxProxyAddress.SetText(UserInputData[App.PROXYADDRESS] as string);
+                    _ctrlEditBoxProxyPort.SetText(UserInputData[App.PROXYPORT] as string);
                 }
             }
             catch (System.Exception exp)

@@ -180,7 +180,7 @@ namespace NordeRix
                 DeletePopRestartWarningMsgTimer();
 
                 Dictionary<string, object> _dicRestartWarningMsgFlag = App.GetPopRestartWarningMsgFlag();
-                bool Done_popRestartWarningMsg = (bool)_dicRestartWarningMsgFlag["PopRestartWarningMsg"];
+                bool Done_popRestartWarningMsg = (bool)_dicRestartWarningMsgFlag[App.POPRESTARTWARNINGMEG];
 
                 if (Done_popRestartWarningMsg)
                 {
