@@ -33,5 +33,5 @@ public class CCountryItem
 
     public List<string> CountryCode;
 
-    public COperatorItemCollection OperatorColloect;
+    public COperatorItemCollection OperatorCollection;
 }

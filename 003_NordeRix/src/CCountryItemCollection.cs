@@ -269,11 +269,11 @@ public class CCountryItemCollection : List<CCountryItem>
     {        
         BRARIBEXDebug.LogReg("[GetOperatorList]+ index: {0}", nIndex);       
         CCountryItem item = this[nIndex];
-        if (item.OperatorColloect == null)
+        if (item.OperatorCollection == null)
         {
             try
             {
-                item.OperatorColloect = new COperatorItemCollection();
+                item.OperatorCollection = new COperatorItemCollection();
                 int nCount = m_cOperatorTable.Count();
                 foreach (string szMCC in item.CountryCode)
                 {
@@ -281,14 +281,14 @@ public class CCountryItemCollection : List<CCountryItem>
                     {
                         if (m_cIndia != null)
                         {
-                            item.OperatorColloect = m_cIndia;
+                            item.OperatorCollection = m_cIndia;
                             break;
                         }
                     }
 					
 					if (szMCC == MCC_GERMANY ){  
 						if (m_cGermany != null){
-							item.OperatorColloect = m_cGermany;
+							item.OperatorCollection = m_cGermany;
                             break;
                         }
 					}
@@ -301,7 +301,7 @@ public class CCountryItemCollection : List<CCountryItem>
                         {
                             string szFolderName = m_cOperatorTable[j].FolderName;
                             int nMNCStart = szFolderName.LastIndexOf("_");
-                            AddOperatorItem(szFolderName, item.OperatorColloect, szFolderName.Substring(0, nMNCStart));
+                            AddOperatorItem(szFolderName, item.OperatorCollection, szFolderName.Substring(0, nMNCStart));
                             bFindMCC = true;
                         }
                         else
@@ -313,7 +313,7 @@ public class CCountryItemCollection : List<CCountryItem>
                         }
                     }
                 }
-                item.OperatorColloect.SortOperatorColloect();
+                item.OperatorCollection.SortOperatorCollection();
             }
             catch (Exception exc)
             {
@@ -322,7 +322,7 @@ public class CCountryItemCollection : List<CCountryItem>
         }
 
         BRARIBEXDebug.LogReg("[GetOperatorList]-");
-        return item.OperatorColloect;
+        return item.OperatorCollection;
     }
 
 	
@@ -670,7 +670,7 @@ public class CCountryItemCollection : List<CCountryItem>
         return szRet;
     }
 
-	private bool GetOperatorInTable(string strSearchingIMSI, string strRealMCCMNC, COperatorItemCollection OperatorColloect, bool bNoUI)
+	private bool GetOperatorInTable(string strSearchingIMSI, string strRealMCCMNC, COperatorItemCollection OperatorCollection, bool bNoUI)
     {
         BRARIBEXDebug.LogReg("[GetOperatorInTable]+ bNoUI = {0}", bNoUI);
         string szMCCMNC = "";
@@ -729,16 +729,16 @@ public class CCountryItemCollection : List<CCountryItem>
 
                     if (strIMSISuggestedFolderName != null && !String.IsNullOrEmpty(strIMSISuggestedFolderName))
                     {                   
-                        AddOperatorItem(strIMSISuggestedFolderName, OperatorColloect, szMCCMNCFind);
+                        AddOperatorItem(strIMSISuggestedFolderName, OperatorCollection, szMCCMNCFind);
                     }
                     else
                     {
-                        AddOperatorItem(m_cOperatorTable[j].FolderName, OperatorColloect, szMCCMNCFind) ;
+                        AddOperatorItem(m_cOperatorTable[j].FolderName, OperatorCollection, szMCCMNCFind) ;
                     }
                 }
                 else
                 {
-                    AddOperatorItem(m_cOperatorTable[j].FolderName, OperatorColloect, szMCCMNCFind);
+                    AddOperatorItem(m_cOperatorTable[j].FolderName, OperatorCollection, szMCCMNCFind);
                 }
                 bFindMCC = true;                
                 if (bNoUI)
@@ -754,7 +754,7 @@ public class CCountryItemCollection : List<CCountryItem>
                 }
             }
         }
-        OperatorColloect.SortOperatorColloect();
+        OperatorCollection.SortOperatorCollection();
 
         BRARIBEXDebug.LogReg("[GetOperatorInTable]- bRet:{0}", bFindMCC);
         return bFindMCC;
@@ -942,7 +942,7 @@ public class CCountryItemCollection : List<CCountryItem>
 			NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
 		}else{
 			Dictionary<string, object> odicbShowRebootMsgFlag = NordeRix.App.GetPopRestartWarningMsgFlag();
-			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag[NordeRix.App.POPRESTARTWARNINGMEG];
+			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag[NordeRix.App.POPRESTARTWARNINGMSG];
 			if(!bShowRebootUIasPopRestartWarningMsgFlag)
 			{
 				NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
@@ -970,7 +970,7 @@ public class CCountryItemCollection : List<CCountryItem>
 			NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
 		}else{
 			Dictionary<string, object> odicbShowRebootMsgFlag = NordeRix.App.GetPopRestartWarningMsgFlag();
-			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag[NordeRix.App.POPRESTARTWARNINGMEG];
+			bool bShowRebootUIasPopRestartWarningMsgFlag = (bool)odicbShowRebootMsgFlag[NordeRix.App.POPRESTARTWARNINGMSG];
 			if(!bShowRebootUIasPopRestartWarningMsgFlag)
 			{
 				NordeRix.App.SetPopRestartWarningMsgFlag(bShowRebootUI);
@@ -1048,7 +1048,7 @@ public class CCountryItemCollection : List<CCountryItem>
         return strFileString;
     }
 
-    private void AddOperatorItem(string szFolderName, COperatorItemCollection OperatorColloect, string szInputMCCMNC)
+    private void AddOperatorItem(string szFolderName, COperatorItemCollection OperatorCollection, string szInputMCCMNC)
     {              
   
         StreamReader sReader  = GetFileStream(m_szRootFolderPath + "Operaters_Name.db");
@@ -1058,7 +1058,7 @@ public class CCountryItemCollection : List<CCountryItem>
             szDisplayName = GetOperatorDisplayName(sReader, szFolderName);
         }
         int nSequenceNumber = 1; //nSequenceNumber > 1 , only one item but two XMLs
-        OperatorColloect.AddItem(szFolderName, szDisplayName, nSequenceNumber, szInputMCCMNC);
+        OperatorCollection.AddItem(szFolderName, szDisplayName, nSequenceNumber, szInputMCCMNC);
     }
 	/********************************************************************************/
 
@@ -1279,7 +1279,7 @@ public class CCountryItemCollection : List<CCountryItem>
     public bool IsUKO2PrePayCase(string strMccMnc)
     {
         BRARIBEXDebug.LogReg("[IsUKO2PrePayCase]+");
-        bool bPrepair = false;
+        bool bPrepaid = false;
 
         try
         {
@@ -1301,7 +1301,7 @@ public class CCountryItemCollection : List<CCountryItem>
                 {
                     if (1 == pnRestrictedSimForO2)
                     {
-                        bPrepair = true;
+                        bPrepaid = true;
                     }
 
                     BRARIBEXDebug.LogReg("[IsUKO2PrePayCase]nUKO2PrePayCase: {0}", pnRestrictedSimForO2);
@@ -1319,7 +1319,7 @@ public class CCountryItemCollection : List<CCountryItem>
         }
 
         BRARIBEXDebug.LogReg("[IsUKO2PrePayCase]-");
-        return bPrepair;
+        return bPrepaid;
     }
 
 

@@ -415,9 +415,9 @@ public partial class CFileAccess
                     dwInit = this.m_braribexFileAccess.GetAllFileNames(strPath, strSearchPattern, bAllFilesCont, uSize);
                     if (0 == dwInit)
                     {
-                        UnicodeEncoding utf8 = new UnicodeEncoding();
+                        UnicodeEncoding unicode = new UnicodeEncoding();
 
-                        szAllFile = utf8.GetString(bAllFilesCont, 0, (Int32)uSize);
+                        szAllFile = unicode.GetString(bAllFilesCont, 0, (Int32)uSize);
                         BRARIBEXDebug.LogReg("[GetAllFile]All files: {0}", szAllFile);
                     }
                 }

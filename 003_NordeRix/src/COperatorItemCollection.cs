@@ -26,7 +26,7 @@ public class COperatorItemCollection : List<COperatorItem>
         }
     }
 
-    public void SortOperatorColloect()
+    public void SortOperatorCollection()
     {
         this.Sort(ComparerItemByDisplayname);
 

@@ -278,7 +278,7 @@ public class CarrierDatabaseRulesTests : IDisposable
 
     private static bool RestartFlag()
     {
-        return (bool)NordeRix.App.GetPopRestartWarningMsgFlag()[NordeRix.App.POPRESTARTWARNINGMEG];
+        return (bool)NordeRix.App.GetPopRestartWarningMsgFlag()[NordeRix.App.POPRESTARTWARNINGMSG];
     }
 
     #endregion

@@ -889,7 +889,7 @@ namespace BRARIBEX.DeviceInfo
                 return m_sInfo.wcROMVersion;
             }
 
-            string cpuID = null;
+            string strCID = null;
 
             string strContent = null;
 
@@ -904,7 +904,7 @@ namespace BRARIBEX.DeviceInfo
                     return "";
                 }
 
-                cpuID = fnParseOneLineData(strContent, CID);
+                strCID = fnParseOneLineData(strContent, CID);
             }
             catch ( Exception e )
             {
@@ -913,7 +913,7 @@ namespace BRARIBEX.DeviceInfo
                                 e.StackTrace);
             }
             
-            return cpuID;
+            return strCID;
         }//end of BRARIBEXDeviceInfo.fnGetCID()
     }//end of BRARIBEXDeviceInfo
 }//end of namespace BRARIBEX.DeviceInfo

@@ -36,7 +36,7 @@ namespace NordeRix
     public partial class App : Application
     {
         public const string USER_INPUT_DATA = "UserInputData";
-        public const string POPRESTARTWARNINGMEG = "PopRestartWarningMsg";
+        public const string POPRESTARTWARNINGMSG = "PopRestartWarningMsg";
 
 
         public const string APN_REPLACE = "%%apn%%";
@@ -64,7 +64,7 @@ namespace NordeRix
         public static COperatorItemCollection g_OperatorItemCollection = null;
         public static string selectedOperator = string.Empty;
         public static int selectedindex = -1;
-        public static string opeatorType = string.Empty;
+        public static string operatorType = string.Empty;
         public static string IMSI = string.Empty;
         public static string MCCMNC = string.Empty;
         public static string firstpageselectedOperator = string.Empty;
@@ -165,9 +165,9 @@ namespace NordeRix
                 {
                     selectedOperator = StorageManager.ReadFromSettings(StorageManager.eSettingType.OPERATOR);
                 }
-                if (opeatorType == string.Empty)
+                if (operatorType == string.Empty)
                 {
-                    opeatorType = StorageManager.ReadFromSettings(StorageManager.eSettingType.OPERATORTYPE);
+                    operatorType = StorageManager.ReadFromSettings(StorageManager.eSettingType.OPERATORTYPE);
                 }
                 if (IMSI == string.Empty)
                 {
@@ -196,7 +196,7 @@ namespace NordeRix
                 //write user option data to file
                 StorageManager.WriteToSettings(StorageManager.eSettingType.COUNTRY, selectedCountry);
                 StorageManager.WriteToSettings(StorageManager.eSettingType.OPERATOR, selectedOperator);
-                StorageManager.WriteToSettings(StorageManager.eSettingType.OPERATORTYPE, opeatorType);
+                StorageManager.WriteToSettings(StorageManager.eSettingType.OPERATORTYPE, operatorType);
                 StorageManager.WriteToSettings(StorageManager.eSettingType.IMSI, IMSI);
                 StorageManager.WriteToSettings(StorageManager.eSettingType.FIRSTPAGESELECTEDOPERATOR, firstpageselectedOperator);
             }
@@ -423,11 +423,11 @@ namespace NordeRix
             try
             {
                 Dictionary<string, object> userOptionData = new Dictionary<string, object>();
-                userOptionData.Add(POPRESTARTWARNINGMEG, bValue);
+                userOptionData.Add(POPRESTARTWARNINGMSG, bValue);
 
 
                 Dictionary<string, object> userState = PhoneApplicationService.Current.State as Dictionary<string, object>;
-                userState[POPRESTARTWARNINGMEG] = userOptionData;
+                userState[POPRESTARTWARNINGMSG] = userOptionData;
             }
             catch (Exception exc)
             {
@@ -444,9 +444,9 @@ namespace NordeRix
             Dictionary<string, object> retVal = null;
             try
             {
-                if (PhoneApplicationService.Current.State.ContainsKey(POPRESTARTWARNINGMEG))
+                if (PhoneApplicationService.Current.State.ContainsKey(POPRESTARTWARNINGMSG))
                 {
-                    retVal = PhoneApplicationService.Current.State[POPRESTARTWARNINGMEG] as Dictionary<string, object>;
+                    retVal = PhoneApplicationService.Current.State[POPRESTARTWARNINGMSG] as Dictionary<string, object>;
                 }
             }
             catch (Exception exc)

@@ -180,7 +180,7 @@ namespace NordeRix
                 DeletePopRestartWarningMsgTimer();
 
                 Dictionary<string, object> _dicRestartWarningMsgFlag = App.GetPopRestartWarningMsgFlag();
-                bool Done_popRestartWarningMsg = (bool)_dicRestartWarningMsgFlag[App.POPRESTARTWARNINGMEG];
+                bool Done_popRestartWarningMsg = (bool)_dicRestartWarningMsgFlag[App.POPRESTARTWARNINGMSG];
 
                 if (Done_popRestartWarningMsg)
                 {

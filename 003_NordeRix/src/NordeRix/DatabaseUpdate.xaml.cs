@@ -62,7 +62,7 @@ namespace NordeRix
                 this.ApplicationBar.Buttons.Add(btnOk);
                 this.ApplicationBar.Buttons.Add(btnExit);
                 ApplicationBarMenuItem menuItemdatabase = new ApplicationBarMenuItem("dadabase update");
-                menuItemdatabase.Click += new EventHandler(this.dadabase_update_Click);
+                menuItemdatabase.Click += new EventHandler(this.database_update_Click);
                 ApplicationBarMenuItem menuItemMulti = new ApplicationBarMenuItem("Go to MultipleConnection");
 
                 this.ApplicationBar.MenuItems.Add(menuItemdatabase);
@@ -83,7 +83,7 @@ namespace NordeRix
         private void button_exit_Click(object sender, EventArgs e)
         {
         }
-        private void dadabase_update_Click(object sender, EventArgs e)
+        private void database_update_Click(object sender, EventArgs e)
         {
 
         }

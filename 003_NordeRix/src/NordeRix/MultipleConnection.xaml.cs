@@ -232,8 +232,8 @@ namespace NordeRix
                 BRARIBEXDebug.LogReg("[InitialShowedData]g_LocalID={0}, g_Mcc={1}, g_Mnc={2}, g_CID={3}, g_IMSI={4}", g_LocalID, g_Mcc, g_Mnc, g_CID, g_IMSI);
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    BRARIBEXDebug.LogReg("[InitialShowedData]go UpdateCountrol");
-                    UpdateCountrol();
+                    BRARIBEXDebug.LogReg("[InitialShowedData]go UpdateControl");
+                    UpdateControl();
                 });
             }
             catch (Exception e)
@@ -245,11 +245,11 @@ namespace NordeRix
         }
 
         /// <summary>
-        /// UpdateCountrol
+        /// UpdateControl
         /// </summary>
-        private void UpdateCountrol()
+        private void UpdateControl()
         {
-            BRARIBEXDebug.LogReg("[UpdateCountrol]+");
+            BRARIBEXDebug.LogReg("[UpdateControl]+");
             try
             {
                 if (CheckSIMcardIn() == false)
@@ -294,7 +294,7 @@ namespace NordeRix
                 BRARIBEXDebug.LogReg("Msg: {0}", e.Message);
                 BRARIBEXDebug.LogReg("Exception: {0}", e.ToString());
             }
-            BRARIBEXDebug.LogReg("[UpdateCountrol]-");
+            BRARIBEXDebug.LogReg("[UpdateControl]-");
         }
 
         /// <summary>
@@ -727,7 +727,7 @@ namespace NordeRix
                 StorageManager.WriteToSettings(StorageManager.eSettingType.MCCMNC, App.MCCMNC);
 
                 ProvisioningTimer.Interval = TimeSpan.FromSeconds(0.5);
-                ProvisioningTimer.Tick += new EventHandler(ProvisioningTimer_Tick2);
+                ProvisioningTimer.Tick += new EventHandler(ProvisioningTimer_Tick);
                 ProvisioningTimer.Start();
             }
             catch (Exception e)
@@ -750,7 +750,7 @@ namespace NordeRix
                 if (ProvisioningTimer != null)
                 {
                     ProvisioningTimer.Stop();
-                    ProvisioningTimer.Tick -= new EventHandler(this.ProvisioningTimer_Tick2);
+                    ProvisioningTimer.Tick -= new EventHandler(this.ProvisioningTimer_Tick);
                     ProvisioningTimer = null;
                 }
 
@@ -767,7 +767,7 @@ namespace NordeRix
             }
         }
 
-        private void ProvisioningTimer_Tick2(object sender, EventArgs e)
+        private void ProvisioningTimer_Tick(object sender, EventArgs e)
         {
             if ((m_TimerCount > 0) && (m_TimerCount == 16))
             {
@@ -840,7 +840,7 @@ namespace NordeRix
             {
                 base.ApplicationBar.IsVisible = false;
             }
-            App.opeatorType = "GetByIMSI";
+            App.operatorType = "GetByIMSI";
             BRARIBEXDebug.LogReg("[OnNavigatedFrom]-");
         }
 

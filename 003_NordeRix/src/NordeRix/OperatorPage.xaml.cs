@@ -106,7 +106,7 @@ namespace NordeRix
                             nIndex = App.g_CountryItemCollection.IndexOf(data);
                             App.selectedindex = nIndex;
 
-                            if (App.opeatorType == "GetByIMSI")
+                            if (App.operatorType == "GetByIMSI")
                             {
                                 App.g_OperatorItemCollection = App.g_CountryItemCollection.GetOperatorList(App.IMSI, eLaunchModeType.LAUNCHMODE_MANUAL);
                             }

@@ -27,7 +27,7 @@ namespace NordeRix
         };
 
         // This provides us the animation to rotate the phone during an orientation change.
-        private Storyboard _rotatetoryboard = new Storyboard();
+        private Storyboard _rotatestoryboard = new Storyboard();
 
         // This provides us the animation to dim the screen during an orientation change.
         private Storyboard _fadeoutstoryboard = new Storyboard();
@@ -99,7 +99,7 @@ namespace NordeRix
             Storyboard.SetTargetProperty(_rotateanimation, new PropertyPath(PlaneProjection.RotationZProperty));
             Storyboard.SetTarget(_rotateanimation, Projection);
             _rotateanimation.Duration = new Duration(TimeSpan.FromSeconds(0.6));
-            _rotatetoryboard.Children.Add(_rotateanimation);
+            _rotatestoryboard.Children.Add(_rotateanimation);
 
             // Need to start and stop the frame timer
             this.Navigated += OrientationFrame_Navigated;
@@ -112,7 +112,7 @@ namespace NordeRix
         {
             // If we have an orientation change while animating, reset the animation back to the beginning.
             _fadeoutstoryboard.Stop();
-            _rotatetoryboard.Stop();
+            _rotatestoryboard.Stop();
             _fadeinstoryboard.Stop();
 
             if (_isAnimationEnabled && _previousOrientation != e.Orientation)
@@ -178,7 +178,7 @@ namespace NordeRix
 
                     // Animate our fade storyboard.                    
                     _fadeoutstoryboard.Begin();
-                    _rotatetoryboard.Begin();
+                    _rotatestoryboard.Begin();
                     _fadeinstoryboard.Begin();
                 }
                 _previousOrientation = e.Orientation;

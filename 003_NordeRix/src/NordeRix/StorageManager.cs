@@ -22,7 +22,7 @@ namespace NordeRix
         private static IsolatedStorageSettings m_ISS = IsolatedStorageSettings.ApplicationSettings;
         const string strCountry = "SelectedCountry";
         const string strOperator = "SelectedOperator";
-        const String strOpeatorType = "OpeatorType";
+        const String strOperatorType = "OpeatorType";
         const String strIMSI = "IMSI";
         const String strProvisionOperator = "ProvisionOperator";
         const String strMCCMNC = "MCCMNC";
@@ -45,7 +45,7 @@ namespace NordeRix
                 }
                 else if (eSettings == eSettingType.OPERATORTYPE)
                 {
-                    if (!m_ISS.TryGetValue(strOpeatorType, out result))
+                    if (!m_ISS.TryGetValue(strOperatorType, out result))
                         result = string.Empty;
                 }
                 else if (eSettings == eSettingType.IMSI)
@@ -85,7 +85,7 @@ namespace NordeRix
             }
             else if (eSettings == eSettingType.OPERATORTYPE)
             {
-                szType = strOpeatorType;
+                szType = strOperatorType;
             }
             else if (eSettings == eSettingType.IMSI)
             {
@@ -125,9 +125,9 @@ namespace NordeRix
             {
                 m_ISS.Remove(strOperator);
             }
-            if (m_ISS.Contains(strOpeatorType))
+            if (m_ISS.Contains(strOperatorType))
             {
-                m_ISS.Remove(strOpeatorType);
+                m_ISS.Remove(strOperatorType);
             }
             if (m_ISS.Contains(strIMSI))
             {
