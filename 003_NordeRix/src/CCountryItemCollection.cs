@@ -338,19 +338,18 @@ public class CCountryItemCollection : List<CCountryItem>
         int nIndex = 0;
         string szMCCMNC = strIMSI.Substring(0, 5) ;
         string szMCCMNC2 = strIMSI.Substring(0, 6) ;
-   		COperatorItemCollection tempList = cOperatorItemCollection ;
-   		if (tempList != null && tempList.Count > 0)
+   		if (cOperatorItemCollection != null && cOperatorItemCollection.Count > 0)
         {
           	int nItem ;
           	int nItem2 ;
-        	foreach (COperatorItem item in tempList)
+        	foreach (COperatorItem item in cOperatorItemCollection)
         	{
 				nItem = item.FolderName.IndexOf(szMCCMNC) ; 
 				nItem2 = item.FolderName.IndexOf(szMCCMNC2) ; 
 				if (nItem >= 0 || nItem2 >= 0)
 				{
 					BRARIBEXDebug.LogReg("[GetDefaultOperator]{0}", item.FolderName);
-					nIndex = tempList.IndexOf(item);
+					nIndex = cOperatorItemCollection.IndexOf(item);
 					break;
 				}else{
 					continue;
@@ -389,11 +388,9 @@ public class CCountryItemCollection : List<CCountryItem>
                         {
                             if (cOperatorItem.FolderName == FOLDER_NAME_O2UK_PREPAID)
                             {
-                                COperatorItem cChangeOperatorItem = new COperatorItem();
-                                cChangeOperatorItem = cOperatorItemCollection[cOperatorItemCollection.IndexOf(cOperatorItem)] ;
                                 cOperatorItemCollection.RemoveAt(cOperatorItemCollection.IndexOf(cOperatorItem));
                                 // we need to move the IMSI operator to top( that is 23411_00 -> 23411_01(IMSI operator))
-                                cOperatorItemCollection.Insert(0, cChangeOperatorItem);
+                                cOperatorItemCollection.Insert(0, cOperatorItem);
                                 break;
                             }
                         }
@@ -411,11 +408,9 @@ public class CCountryItemCollection : List<CCountryItem>
                         {
                             if (cOperatorItem.FolderName == strIMSIMappingFolderName)
                             {
-                                COperatorItem cChangeOperatorItem = new COperatorItem();
-                                cChangeOperatorItem = cOperatorItemCollection[cOperatorItemCollection.IndexOf(cOperatorItem)];
                                 cOperatorItemCollection.RemoveAt(cOperatorItemCollection.IndexOf(cOperatorItem));
                                 // we need to move the IMSI operator(strIMSIMappingOperatorName) to top
-                                cOperatorItemCollection.Insert(0, cChangeOperatorItem);
+                                cOperatorItemCollection.Insert(0, cOperatorItem);
                                 break;
                             }
                         }
@@ -832,10 +827,9 @@ public class CCountryItemCollection : List<CCountryItem>
     public string GetConnProvXML(COperatorItemCollection cOperatorItemCollection, string strDisplayName, eAPPLYAPNSETTING eApplyAPNSetting)
     {
         string szProvXML = "";
-        COperatorItemCollection tempCollection = cOperatorItemCollection;
-        if (tempCollection != null && tempCollection.Count > 0)
+        if (cOperatorItemCollection != null && cOperatorItemCollection.Count > 0)
         {
-            foreach (COperatorItem item in tempCollection)
+            foreach (COperatorItem item in cOperatorItemCollection)
             {
                 if (item.DisplayName == strDisplayName)
                 {
@@ -869,10 +863,9 @@ public class CCountryItemCollection : List<CCountryItem>
     public string GetConnClearProvXML(COperatorItemCollection cOperatorItemCollection, string strDisplayName)
     {
         string szClearProvXML = "";
-        COperatorItemCollection tempCollection = cOperatorItemCollection;
-        if (tempCollection != null && tempCollection.Count > 0)
+        if (cOperatorItemCollection != null && cOperatorItemCollection.Count > 0)
         {
-            foreach (COperatorItem item in tempCollection)
+            foreach (COperatorItem item in cOperatorItemCollection)
             {
                 if (item.DisplayName == strDisplayName)
                 {
@@ -895,10 +888,9 @@ public class CCountryItemCollection : List<CCountryItem>
     {
         string szProvXML = "";
         string szClearProvXML = "";
-        COperatorItemCollection tempCollection = cOperatorItemCollection;
-        if (tempCollection != null && tempCollection.Count > 0)
+        if (cOperatorItemCollection != null && cOperatorItemCollection.Count > 0)
         {
-            foreach (COperatorItem item in tempCollection)
+            foreach (COperatorItem item in cOperatorItemCollection)
             {
                 if (item.DisplayName == strDisplayName)
                 {
@@ -1331,10 +1323,9 @@ public class CCountryItemCollection : List<CCountryItem>
         try
         {
             string szProvXML = string.Empty;
-            COperatorItemCollection tempCollection = cOperatorItemCollection;
-            if (tempCollection != null && tempCollection.Count > 0)
+            if (cOperatorItemCollection != null && cOperatorItemCollection.Count > 0)
             {
-                foreach (COperatorItem item in tempCollection)
+                foreach (COperatorItem item in cOperatorItemCollection)
                 {
                     if (item.DisplayName == strDisplayName)
                     {

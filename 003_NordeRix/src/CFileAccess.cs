@@ -65,8 +65,6 @@ public partial class CFileAccess
                     this.CopyFile(szSrcFileName, szDesFileName);              
             }
 
-            Encoding utf8 = Encoding.UTF8; 
-            
             szOKText = ReadFile(szDesFileName);
         }
         

@@ -42,8 +42,7 @@ public class CommonAPI
     {
         BRARIBEXDebug.LogReg("[CommonAPI] ExitAP+");
 
-        var temp = new Microsoft.Xna.Framework.Game();
-        temp.Exit();
+        new Microsoft.Xna.Framework.Game().Exit();
 
         BRARIBEXDebug.LogReg("[CommonAPI] ExitAP-");
     }

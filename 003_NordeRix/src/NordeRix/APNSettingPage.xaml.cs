@@ -104,7 +104,7 @@ namespace NordeRix
                 appHeaderName.Height = 86;
 
                 ScrollViewer textViewer = (ScrollViewer)_settingPage.FindName("itemViewer");
-                Canvas.SetZIndex((UIElement)textViewer, 0);
+                Canvas.SetZIndex(textViewer, 0);
 
                 StackPanel stackPanel1 = (StackPanel)_settingPage.FindName("Stack1");
                 stackPanel1.Height = 700;
@@ -112,7 +112,7 @@ namespace NordeRix
                 _settingPage.SetTitle(LocalizedStrings.GetResourceString("AutoTranslated_AppTitle_SETTINGS").ToLower());
 
                 SolidColorBrush backgroundBrush = (SolidColorBrush)(base.Resources["PhoneBackgroundBrush"]);
-                double bgValue = ((int)backgroundBrush.Color.R + (int)backgroundBrush.Color.G + (int)backgroundBrush.Color.B) / 3d;
+                double bgValue = (backgroundBrush.Color.R + backgroundBrush.Color.G + backgroundBrush.Color.B) / 3d;
 
                 bool IsBrushBright = false;
                 if (bgValue >= 127.5)

@@ -29,7 +29,7 @@ namespace NordeRix
                 {
                     g_LocalID = mappingLCID;
                 }
-                g_LocalID = g_LocalID.Substring(0x02,0x04);
+                g_LocalID = g_LocalID.Substring(2, 4);
                 if (App.g_CountryItemCollection == null)
                 {
                     App.g_CountryItemCollection = new CCountryItemCollection(g_LocalID);

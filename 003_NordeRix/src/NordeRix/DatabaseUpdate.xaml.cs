@@ -18,9 +18,9 @@ namespace NordeRix
 
             public UpdatescheduleDataCollection()
             {
-                this.Add(("1 day"));
-                this.Add(("1 month"));
-                this.Add(("1 year"));
+                this.Add("1 day");
+                this.Add("1 month");
+                this.Add("1 year");
             }
         }
 

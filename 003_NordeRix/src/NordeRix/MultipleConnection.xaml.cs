@@ -177,7 +177,7 @@ namespace NordeRix
                 this.SupportedOrientations = SupportedPageOrientation.Portrait | SupportedPageOrientation.Landscape;
                 this.OrientationChanged += new EventHandler<OrientationChangedEventArgs>(MultipleConnectionPageOrientedChanged);
                 SolidColorBrush bkcolor = (SolidColorBrush)Resources["PhoneBackgroundBrush"];
-                bool isBKColorLight = ((bkcolor.Color.R + bkcolor.Color.G + bkcolor.Color.B) / 3.0 >= 127.5) ? true : false;
+                bool isBKColorLight = (bkcolor.Color.R + bkcolor.Color.G + bkcolor.Color.B) / 3.0 >= 127.5;
                 LayoutRoot.Background = (isBKColorLight == true) ? new SolidColorBrush(Color.FromArgb(0xFF, 0xDE, 0xDF, 0xDE)) : new SolidColorBrush(Color.FromArgb(0xFF, 0x18, 0x1C, 0x18));
                 App.prePageOriented = this.Orientation;
             }
