@@ -1,4 +1,4 @@
-// Job 13: the device-info library answers from the device root (each case loads BRARIBEX.DeviceInfo anew: it keeps its answers in statics).
+// The device-info library answers from the device root (each case loads BRARIBEX.DeviceInfo anew: it keeps its answers in statics).
 using System;
 using System.IO;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Job 14: the version-info library as a caller uses it (examples/VersionInfoExample).
+// The version-info library as a caller uses it (examples/VersionInfoExample).
 using System;
 using System.IO;
 using Xunit;
