@@ -58,6 +58,17 @@ public class DeviceInfoTests : IDisposable
     }
 
     [Fact]
+    public void UniqueIdsOfDifferentBytesDiffer()
+    {
+        dynamic info = fnStartDeviceInfo("234150123456789", "2.5.401.1", "1");
+        File.AppendAllText(Path.Combine(m_strRoot, "Device.ini"), "DeviceUniqueId=010B\n");
+        string strFirst = info.GetDeviceUniqueID();
+        File.WriteAllText(Path.Combine(m_strRoot, "Device.ini"), "DeviceUniqueId=0B01\n");
+
+        Assert.NotEqual(strFirst, (string)info.GetDeviceUniqueID());
+    }
+
+    [Fact]
     public void ImsiShorterThanSixGivesNoMccOrMnc()
     {
         dynamic info = fnStartDeviceInfo("23415", "2.5.401.1", "1");

@@ -601,7 +601,7 @@ namespace BRARIBEX.DeviceInfo
                                         e.Message,
                                         e.StackTrace);
 
-                        s_strIMEI = null;
+                        s_strSubscribNum = null;
                     }
                 }
             }
@@ -660,7 +660,7 @@ namespace BRARIBEX.DeviceInfo
 
                 for (int i = 0; i < bIds.Length; ++i)
                 {
-                    strID.Append(bIds[i].ToString());
+                    strID.Append(bIds[i].ToString("X2"));
                 }
 
                 return strID.ToString();
@@ -850,9 +850,9 @@ namespace BRARIBEX.DeviceInfo
 
         private string fnGetModelID()
         {
-            if (!string.IsNullOrEmpty(m_sInfo.wcROMVersion))
+            if (!string.IsNullOrEmpty(m_sInfo.wcModelID))
             {
-                return m_sInfo.wcROMVersion;
+                return m_sInfo.wcModelID;
             }
             
             string modelID = null;
@@ -884,9 +884,9 @@ namespace BRARIBEX.DeviceInfo
 
         private string fnGetCID()
         {
-            if (!string.IsNullOrEmpty(m_sInfo.wcROMVersion))
+            if (!string.IsNullOrEmpty(m_sInfo.wcCID))
             {
-                return m_sInfo.wcROMVersion;
+                return m_sInfo.wcCID;
             }
 
             string strCID = null;
