@@ -583,7 +583,7 @@ public class CCountryItemCollection : List<CCountryItem>
         else 
         {
             BRARIBEXDebug.LogReg("[GetMappingString]Input IMSI length shorter then 5");
-            return null ;
+            return "" ;
         }
         string szRet = "";
         bool bStart = false;
